@@ -196,12 +196,14 @@ namespace GarteRio
                     mailman.Priority = System.Net.Mail.MailPriority.Low;
                 if (Priority == 2)
                     mailman.Priority = System.Net.Mail.MailPriority.High;
-                System.Net.Mail.SmtpClient sender = new System.Net.Mail.SmtpClient(Host, (int)Port);
+                using (System.Net.Mail.SmtpClient sender = new System.Net.Mail.SmtpClient(Host, (int)Port))
+                {
                 // Credentials are always set, even when User and PassWord are empty, so the server
                 // receives empty credentials rather than none.
                 sender.Credentials = new System.Net.NetworkCredential(User, PassWord);
                 sender.EnableSsl = SSL;
                 sender.Send(mailman);
+                }
             }
             catch (Exception ex)
             {
