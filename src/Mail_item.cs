@@ -196,7 +196,7 @@ namespace GarteRio
                     mailman.Priority = System.Net.Mail.MailPriority.Low;
                 if (Priority == 2)
                     mailman.Priority = System.Net.Mail.MailPriority.High;
-                using (System.Net.Mail.SmtpClient sender = new System.Net.Mail.SmtpClient(Host, (int)Port))
+                using (System.Net.Mail.SmtpClient sender = new System.Net.Mail.SmtpClient(Host, Port))
                 {
                 // Credentials are always set, even when User and PassWord are empty, so the server
                 // receives empty credentials rather than none.
