@@ -148,12 +148,12 @@ namespace GarteRio
 
             return true;
         }
-        public bool Set_ReceiveReceipt(string c_bcc)
+        public bool Set_ReceiveReceipt(string c_receipt_to)
         {
             try
             {
-                if (c_bcc.Length != 0) 
-                      mailman.Headers.Add("Disposition-Notification-To", c_bcc);
+                if (c_receipt_to.Length != 0) 
+                      mailman.Headers.Add("Disposition-Notification-To", c_receipt_to);
             }
             catch (Exception ex)
             {
@@ -163,11 +163,11 @@ namespace GarteRio
 
             return true;
         }
-        public bool Set_ReadReceipt(string c_bcc)
+        public bool Set_ReadReceipt(string c_receipt_to)
         {
             try
             {
-                if (c_bcc.Length != 0)       mailman.Headers.Add("Read-Receipt-To", c_bcc);
+                if (c_receipt_to.Length != 0)       mailman.Headers.Add("Read-Receipt-To", c_receipt_to);
             }
             catch (Exception ex)
             {
